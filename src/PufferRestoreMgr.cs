@@ -518,7 +518,7 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
             }
             switch (batchType)
             {
-                case PufferBatchDownloadType.PBT_Total:
+                case PufferBatchDownloadType.PBT_BatchTask:
                     currentTaskResult.state = isSuccess ? State.eSuccess : State.eFailed;
                     currentTaskResult.errorCode = errorCode;
                     currentTaskResult.strRet = strRet;

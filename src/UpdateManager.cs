@@ -199,7 +199,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 
         string contentHashName = string.IsNullOrEmpty(clientConfig.XVersionContentHashName) ? "Default" : clientConfig.XVersionContentHashName;
 
-        int hashCode = new Tuple<string, string, string>(deviceId, macAddress, contentHashName).GetHashCode();
+        int hashCode = new System.Tuple<string, string, string>(deviceId, macAddress, contentHashName).GetHashCode();
 
         xversionQSGameQualified = System.Math.Abs(hashCode % 100) < clientConfig.XVersionQualificationPercentage;
         LogUtils.LogNormalEvent(string.Format("CheckXVersionQualification {0}: [{1}, {2}, {3}] hash to {4} XVersionQualificationPercentage {5}", xversionQSGameQualified, deviceId, macAddress, contentHashName, hashCode, clientConfig.XVersionQualificationPercentage));

@@ -83,7 +83,7 @@ namespace GCloud.Dolphin
 		public UInt32 minDLGapSize = 256 * 1024; //默认设置成256K
 		public UInt32 maxConcurrentStreams = 1;
 		public int connectorType = 1;
-		public DolphinImpType dolphinType = DolphinImpType.NormalFTS;
+		public DolphinImpType dolphinType = DolphinImpType.NormalDolphin;
 		public DolphinDownloadEngineType dolphinDownloadEngineType = DolphinDownloadEngineType.NormalCurl;
 	}
 }
