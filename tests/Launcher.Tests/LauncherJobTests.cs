@@ -122,21 +122,26 @@ public class LauncherJobTests
     }
 
     [Theory]
-    [InlineData("LeftBtn", "Puffer5/bin/pcx/qsgamex.exe")]
-    [InlineData("RightBtn", Game)]
-    public void QualifiedPlayerChoosesTheAlternativeOrTheNormalGame(string choice, string started)
+    [InlineData(100, "LeftBtn", "Puffer5/bin/pcx/qsgamex.exe")]
+    [InlineData(100, "RightBtn", Game)]
+    [InlineData(0, null, Game)]
+    public void QualifiedPlayerChoosesTheAlternativeOrTheNormalGame(int percentage, string choice, string started)
     {
         using (LauncherRun run = new LauncherRun())
         {
-            run.Write("Launcher_Data/StreamingAssets/ClientConfig.json", "{\"HasXVersionQSGame\": true, \"AlwaysHasXVersionQualification\": true, "
+            run.Write("Launcher_Data/StreamingAssets/ClientConfig.json", "{\"HasXVersionQSGame\": true, \"XVersionQualificationPercentage\": " + percentage + ", "
                 + "\"VersionDifferenceDesc\": \"Two builds\", \"XVersionDesc\": \"New\", \"NormalVersionDesc\": \"Classic\", "
                 + "\"XVersionWorkingDir\": \"Puffer5/bin/pcx\", \"XVersionExecutableDir\": \"Puffer5/bin/pcx/qsgamex.exe\"}");
             Directory.CreateDirectory(run.Full("PufferServer/5/bin/pcx"));
             File.Copy(run.Full("PufferServer/5/bin/pc/qsgame.exe"), run.Full("PufferServer/5/bin/pcx/qsgamex.exe"));
             run.Start();
-            run.WaitFor("text VersionPanel/XVersionQSGamePanel/DiffDesc: Two builds");
-            run.Type("click VersionPanel/XVersionQSGamePanel/" + choice);
+            if (choice != null)
+            {
+                run.WaitFor("text VersionPanel/XVersionQSGamePanel/DiffDesc: Two builds");
+                run.Type("click VersionPanel/XVersionQSGamePanel/" + choice);
+            }
             run.WaitForExit();
+            Assert.Equal(choice != null, run.Output.Contains("shown VersionPanel/XVersionQSGamePanel"));
             Assert.Equal(run.Full(Path.GetDirectoryName(started)), run.StartedIn(started));
         }
     }
