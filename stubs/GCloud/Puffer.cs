@@ -183,19 +183,21 @@ namespace GCloud.Puffer
             ulong taskId = (ulong)Interlocked.Increment(ref lastTaskId);
             Run(() =>
             {
+                List<ulong> sizes = batch.ConvertAll(file => FileSize(Path.Combine(packDir, file)));
                 ulong total = 0, done = 0;
-                foreach (string file in batch) total += FileSize(Path.Combine(packDir, file));
+                foreach (ulong size in sizes) total += size;
                 uint errorCode = 0;
                 string reason = string.Empty;
                 Interlocked.Exchange(ref speedBytes, 0);
                 speedClock.Restart();
-                foreach (string file in batch)
+                for (int i = 0; i < batch.Count; i++)
                 {
                     lock (removedTasks)
                     {
                         if (closed || removedTasks.Contains(taskId)) return;
                     }
-                    ulong size = FileSize(Path.Combine(packDir, file));
+                    string file = batch[i];
+                    ulong size = sizes[i];
                     try
                     {
                         if (!SameFile(file))
