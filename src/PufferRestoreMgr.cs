@@ -196,8 +196,11 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                         LogUtils.LogNormalEvent(string.Format("{0} Restore try DownloadBatchList", resourceFolderName));
                         var lastFailedFiles = new List<ulong>(currentTaskResult.failedFileList.Keys);
                         currentTaskId = pufferMgr.DownloadBatchList(lastFailedFiles, true, 10);
-                        currentTaskResult = new DownloadBatchResult(currentTaskId);
-                        restoreBatches.Add(currentTaskId, currentTaskResult);
+                        if (currentTaskId != ulong.MaxValue)
+                        {
+                            currentTaskResult = new DownloadBatchResult(currentTaskId);
+                            restoreBatches.Add(currentTaskId, currentTaskResult);
+                        }
                         yield return new WaitWhile(() =>
                         {
                             return currentTaskResult.state == State.eWaiting;
@@ -256,6 +259,11 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
         currentTaskId = pufferMgr.DownloadBatchDir("bin", true, false, 10);
         currentTaskResult = new DownloadBatchResult(currentTaskId);
         downloadBatches.Add(currentTaskId, currentTaskResult);
+        if (currentTaskId == ulong.MaxValue)
+        {
+            currentTaskResult.state = State.eFailed;
+            currentTaskResult.errorCode = uint.MaxValue;
+        }
 
         yield return new WaitWhile(() =>
         {
@@ -280,8 +288,11 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                     LogUtils.LogNormalEvent(string.Format("{0} try DownloadBatchList", resourceFolderName));
                     var lastFailedFiles = new List<ulong>(currentTaskResult.failedFileList.Keys);
                     currentTaskId = pufferMgr.DownloadBatchList(lastFailedFiles, true, 10);
-                    currentTaskResult = new DownloadBatchResult(currentTaskId);
-                    downloadBatches.Add(currentTaskId, currentTaskResult);
+                    if (currentTaskId != ulong.MaxValue)
+                    {
+                        currentTaskResult = new DownloadBatchResult(currentTaskId);
+                        downloadBatches.Add(currentTaskId, currentTaskResult);
+                    }
                     yield return new WaitWhile(() =>
                     {
                         return currentTaskResult.state == State.eWaiting;

@@ -30,7 +30,8 @@ public class ResolutionInfoIOHelper
     {
         string tmpIniPath = "setting.ini";
 
-        if (File.Exists(tmpIniPath))
+        //当前分辨率宽高比大于3则不写入，保留原文件
+        if (File.Exists(tmpIniPath) && (float)Screen.width / (float)Screen.height <= 3.0f)
         {
             File.Delete(tmpIniPath);
         }
@@ -54,7 +55,10 @@ public class ResolutionInfoIOHelper
     {
         w = Screen.width;
         h = Screen.height;
-        ReadFromFile(IniPath2, out w, out h);
+        if (!ReadFromFile(IniPath2, out w, out h))
+        {
+            ReadFromFile(IniPath1, out w, out h);
+        }
 
     }
     /// <summary>
@@ -77,15 +81,15 @@ public class ResolutionInfoIOHelper
         }
         string tmpIniPath = "setting.ini";
 
+        IniPath1 = gameExepath;
         if (isTrue)
         {
-            gameExepath += "\\Puffer5\\bin\\pc\\setting.ini";
+            IniPath1 += "\\Puffer5\\bin\\pc\\setting.ini";
         }
 
-        IniPath1 = gameExepath;
         IniPath2 = tmpIniPath;
 
-        if (File.Exists(gameExepath))
+        if (File.Exists(IniPath1))
         {
             return true;
         }

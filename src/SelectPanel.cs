@@ -38,15 +38,17 @@ public class SelectPanel : MonoBehaviour
     public void OnChoiceLeftButtonClick()
     {
         gameObject.SetActive(false);
-        onSelectLeft();
+        Action onSelect = onSelectLeft;
         Reset();
+        onSelect();
     }
 
     public void OnChoiceRightButtonClick()
     {
         gameObject.SetActive(false);
-        onSelectRight();
+        Action onSelect = onSelectRight;
         Reset();
+        onSelect();
     }
 
     public void Close()

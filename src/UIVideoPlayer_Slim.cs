@@ -54,6 +54,7 @@ public class UIVideoPlayer_Slim : MonoBehaviour
     }
     #region pause
     private bool m_isPause; //暂停状态
+    private bool pausedOnFocusLost; //失去焦点时正在播放
     private bool isPause
     {
         get
@@ -310,7 +311,14 @@ public class UIVideoPlayer_Slim : MonoBehaviour
 
     void OnErrorReceived(VideoPlayer player, string msg)
     {
+        isLoading = false;
+        if (loading != null)
+            loading.SetActive(false);
 
+        Action cacheCallback = finishCallback;
+        finishCallback = null;
+        if (cacheCallback != null)
+            cacheCallback();
     }
 
     void OnLoopPointReached(VideoPlayer player)
@@ -411,10 +419,12 @@ public class UIVideoPlayer_Slim : MonoBehaviour
 
         if (focus)
         {
-            Play();
+            if (pausedOnFocusLost)
+                Play();
         }
         else
         {
+            pausedOnFocusLost = !isPause;
             Pause();
         }
     }

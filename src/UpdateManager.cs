@@ -214,7 +214,7 @@ public class UpdateManager : Singleton<UpdateManager> {
             bool isFileExist = File.Exists(recoverTagPath);
             if(needRestore && !isFileExist)
             {
-                File.Create(recoverTagPath);
+                File.Create(recoverTagPath).Close();
             }
             else if(!needRestore && isFileExist)
             {
@@ -332,6 +332,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 	IEnumerator ShowErrorDialog()
 	{
         HideLoading();
+		UpdateGlobalVariables.isCancelled = false;
 		ShowAlert (UpdateGlobalVariables.errorText, delegate {
 			UpdateGlobalVariables.isCancelled = true;
 		}, "Xác nhận");
@@ -509,7 +510,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 
         using (System.Security.Cryptography.HashAlgorithm hashAlgorithm = System.Security.Cryptography.HashAlgorithm.Create())
         {
-            using (System.IO.FileStream fs1 = new System.IO.FileStream(firstFile, System.IO.FileMode.Open), fs2 = new System.IO.FileStream(secondFile, System.IO.FileMode.Open))
+            using (System.IO.FileStream fs1 = new System.IO.FileStream(firstFile, System.IO.FileMode.Open, System.IO.FileAccess.Read), fs2 = new System.IO.FileStream(secondFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 byte[] hashBytes1 = hashAlgorithm.ComputeHash(fs1);
                 byte[] hashBytes2 = hashAlgorithm.ComputeHash(fs2);
@@ -591,7 +592,8 @@ public class UpdateManager : Singleton<UpdateManager> {
         if (errorMsg.Length > 0)
         {
             LogUtils.LogError("Unzip Error " + callstack + "\n" + errorMsg);
-            ShowAlert(errorMsg, null, "Xác nhận");
+            UpdateGlobalVariables.errorText = errorMsg;
+            yield return StartCoroutine(ShowErrorDialog());
         }
 
         StartGame();

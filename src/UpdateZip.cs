@@ -119,11 +119,17 @@ public class UpdateZip
         ZipEntry ent = null;
         ZipInputStream zipInStream = null;
         zipInStream = new ZipInputStream(File.OpenRead(sourcesZipFilePath));
-        while ((ent = zipInStream.GetNextEntry()) != null)
+        try
         {
-            SaveSingleFile(ent, zipInStream, targetPath);
+            while ((ent = zipInStream.GetNextEntry()) != null)
+            {
+                SaveSingleFile(ent, zipInStream, targetPath);
+            }
         }
-        zipInStream.Close();
+        finally
+        {
+            zipInStream.Close();
+        }
         return true;
     }
 
@@ -171,26 +177,33 @@ public class UpdateZip
                 // 因此必須要檢查zip打包時本身是否把空文件夾誤填入至Zip檔內。
                 UnityEngine.Debug.LogFormat("begin Create {0}", fileStrPath);
                 FileStream fileStream = null;
+                Directory.CreateDirectory(Path.GetDirectoryName(fileStrPath));
                 fileStream = File.Create(fileStrPath);
                 UnityEngine.Debug.LogFormat("end Create {0}", fileStrPath);
 
                 // 以循环的方式,读取创建,写入在生成目标文件中
                 int currentStreamData = 2048;
                 byte[] currentByteArr = new byte[currentStreamData];
-                while (true)
+                try
                 {
-                    currentStreamData = zipInStream.Read(currentByteArr, 0, currentByteArr.Length);
-                    if (currentStreamData > 0)
+                    while (true)
                     {
-                        //向目标文件写入读取的数据
-                        fileStream.Write(currentByteArr, 0, currentStreamData);
-                    }
-                    else
-                    {
-                        break;
+                        currentStreamData = zipInStream.Read(currentByteArr, 0, currentByteArr.Length);
+                        if (currentStreamData > 0)
+                        {
+                            //向目标文件写入读取的数据
+                            fileStream.Write(currentByteArr, 0, currentStreamData);
+                        }
+                        else
+                        {
+                            break;
+                        }
                     }
                 }
-                fileStream.Close();
+                finally
+                {
+                    fileStream.Close();
+                }
             }
         }
     }
@@ -216,10 +229,12 @@ public class UpdateZip
     //计算一个文件的MD5值
     public static string GetMD5HashFromFile(string fileName)
     {
-        FileStream file = new FileStream(fileName, System.IO.FileMode.Open);
-        MD5 md5 = new MD5CryptoServiceProvider();
-        byte[] retVal = md5.ComputeHash(file);
-        file.Close();
+        byte[] retVal;
+        using (FileStream file = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read))
+        using (MD5 md5 = new MD5CryptoServiceProvider())
+        {
+            retVal = md5.ComputeHash(file);
+        }
 
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < retVal.Length; i++)

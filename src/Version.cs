@@ -50,7 +50,10 @@ public class Version : IComparable<Version>
                 {
                     handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
                     var ptr = handle.AddrOfPinnedObject();
-                    fs.Read(buffer, 0, buffer.Length);
+                    if (fs.Read(buffer, 0, buffer.Length) < buffer.Length)
+                    {
+                        return false;
+                    }
                     mValue = (VersionValue)Marshal.PtrToStructure(ptr, typeof(VersionValue));
                 }
                 finally
@@ -118,9 +121,9 @@ public class Version : IComparable<Version>
         var strs = versionString.Split('.');
         try
         {
-            for (int i = 0; i < mValue.parts.Length && i < strs.Length; i++)
+            for (int i = 0; i < mValue.parts.Length; i++)
             {
-                mValue.parts[i] = Convert.ToInt32(strs[i]);
+                mValue.parts[i] = i < strs.Length ? Convert.ToInt32(strs[i]) : 0;
             }
             return true;
         }

@@ -63,6 +63,10 @@ public class VideoPlayerExternal : MonoBehaviour
         {
             vPlayer.EnableAudioTrack(0, false);
         }
+        else
+        {
+            vPlayer.EnableAudioTrack(0, true);
+        }
 
         Debug.LogFormat("[VideoPlayer Debug] video: {0} action: {1}", videoName, "Prepare");
         vPlayer.Prepare();

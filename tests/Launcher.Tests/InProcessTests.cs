@@ -123,6 +123,8 @@ public class GcloudCallbacksQueueManagerTests
     [Fact]
     public void ActionsQueuedFromOtherThreadsRunOnTheMainLoopPastOneThatThrows()
     {
+        // The manager is made on the main thread, as Unity makes objects there alone.
+        Assert.NotNull(Singleton<GcloudCallbacksQueueManager>.Instance);
         int mainThread = Thread.CurrentThread.ManagedThreadId;
         int ran = 0, offMain = 0;
         Thread[] threads = new Thread[4];
@@ -174,5 +176,61 @@ public class QSTimerTests
         Assert.Equal(3, repeated);
         Assert.Equal(11, deleted);
         Assert.Equal(0, forever.RepeatCount);
+    }
+}
+
+public class SelectPanelTests
+{
+    [Fact]
+    public void AChoiceThatOpensThePanelAgainKeepsTheNewChoices()
+    {
+        GameObject gameObject = new GameObject("select");
+        gameObject.SetActive(false);
+        SelectPanel panel = gameObject.AddComponent<SelectPanel>();
+        panel.diffDescTest = panel.choiceLeftDescText = panel.choiceRightDescText = gameObject.AddComponent<Text>();
+        panel.choiceLeftButton = new GameObject("left").AddComponent<Button>();
+        panel.choiceRightButton = new GameObject("right").AddComponent<Button>();
+        gameObject.SetActive(true);
+        string picked = null;
+        panel.Show("first", "a", "b", () => panel.Show("second", "c", "d", () => picked = "c", () => picked = "d"), () => picked = "b");
+        panel.choiceLeftButton.onClick.Invoke();
+        Assert.True(gameObject.activeSelf);
+        panel.choiceRightButton.onClick.Invoke();
+        Assert.Equal("d", picked);
+        Assert.False(gameObject.activeSelf);
+        UnityEngine.Object.Destroy(gameObject);
+        Host.RunFrame();
+    }
+}
+
+public class UIVideoPlayerSlimTests
+{
+    [Fact]
+    public void AVideoThatFailsToLoadEndsTheLoadingAndCallsBack()
+    {
+        using (new WorkingFolder())
+        {
+            string movie = Application.persistentDataPath + "/AssetBundles/artdata/Movie/Chapter1.mp4";
+            Directory.CreateDirectory(Path.GetDirectoryName(movie));
+            File.WriteAllText(movie, string.Empty);
+            GameObject screen = new GameObject("video");
+            screen.SetActive(false);
+            screen.AddComponent<VideoPlayer>();
+            screen.AddComponent<AudioSource>();
+            UIVideoPlayer_Slim player = screen.AddComponent<UIVideoPlayer_Slim>();
+            player.image = screen.AddComponent<RawImage>();
+            player.loading = new GameObject("loading");
+            screen.SetActive(true);
+            bool finished = false;
+            player.StartPlay("Chapter1", null, () => finished = true);
+            Assert.True(player.IsLoading);
+            File.Delete(movie);
+            for (int frame = 0; frame < 10 && !finished; frame++) Host.RunFrame();
+            Assert.True(finished);
+            Assert.False(player.IsLoading);
+            Assert.False(player.loading.activeSelf);
+            UnityEngine.Object.Destroy(screen);
+            Host.RunFrame();
+        }
     }
 }

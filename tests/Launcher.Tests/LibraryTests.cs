@@ -41,7 +41,13 @@ public class LibraryTests
             Assert.Equal("requestedFullscreen=1", File.ReadAllLines("setting.ini")[1]);
 
             ResolutionInfoIOHelper.WriteResolutionInfoToFile();
-            Assert.False(File.Exists("setting.ini"));
+            Assert.Equal("requestedWidth=1280", File.ReadAllLines("setting.ini")[2]);
+
+            File.Delete("setting.ini");
+            folder.Write("Puffer5/bin/pc/setting.ini", "[Display]\nrequestedFullscreen=0\nrequestedWidth=1600\nrequestedHeight=900\n");
+            Assert.True(ResolutionInfoIOHelper.ExitResolutionInfo());
+            ResolutionInfoIOHelper.ReadResolutionInfoToFile(out width, out height);
+            Assert.Equal(new[] { 1600, 900 }, new[] { width, height });
             Screen.SetResolution(1920, 1080, false);
         }
     }
@@ -63,6 +69,8 @@ public class LibraryTests
             Assert.True(newer.CompareTo(version) > 0);
             Assert.False(new Version().ReadFromString("1.x"));
             Assert.Equal(" ", new Version().ToString());
+            Assert.True(version.ReadFromString("5.6"));
+            Assert.Equal("5.6.0.0", version.ToString());
 
             folder.Write(Application.streamingAssetsPath.Substring(folder.Dir.Length + 1) + "/version.txt", "3.4.5.6");
             UpdateManager.LoadVersion();
@@ -77,9 +85,10 @@ public class LibraryTests
         using (WorkingFolder folder = new WorkingFolder())
         {
             Directory.CreateDirectory("zips");
-            Zip("zips/Bank.zip", "a/", string.Empty, "a/one.bnk", "1", "../../outside.txt", "x");
+            Zip("zips/Bank.zip", "a/", string.Empty, "a/one.bnk", "1", "b/two.bnk", "2", "../../outside.txt", "x");
             UpdateZip.StartUnzip(folder.Full("zips"), folder.Full("banks"));
             Assert.Equal("1", File.ReadAllText("banks/Bank/a/one.bnk"));
+            Assert.Equal("2", File.ReadAllText("banks/Bank/b/two.bnk"));
             Assert.Equal(UpdateZip.GetMD5HashFromFile("zips/Bank.zip"), File.ReadAllLines("banks/Bank/Bank.md5")[0]);
             Assert.False(File.Exists("outside.txt"));
 
