@@ -31,7 +31,7 @@ public class ResolutionInfoIOHelper
         string tmpIniPath = "setting.ini";
 
         //当前分辨率宽高比大于3则不写入，保留原文件
-        if (File.Exists(tmpIniPath) && (float)Screen.width / (float)Screen.height <= 3.0f)
+        if (File.Exists(tmpIniPath) && !IsScreenTooWide())
         {
             File.Delete(tmpIniPath);
         }
@@ -107,7 +107,7 @@ public class ResolutionInfoIOHelper
     static void WriteToFile(string path)
     {
         //当前分辨率宽高比大于3则不写入
-        if ((float)Screen.width / (float)Screen.height > 3.0f)
+        if (IsScreenTooWide())
         {
             Debug.LogErrorFormat("Error Screen:{0},{1}", Screen.width, Screen.height);
             return;
@@ -129,6 +129,11 @@ public class ResolutionInfoIOHelper
 
         sw.Close();
         fileStream.Close();
+    }
+
+    static bool IsScreenTooWide()
+    {
+        return (float)Screen.width / (float)Screen.height > 3.0f;
     }
 
     static bool ReadFromFile(string path, out int w, out int h)
