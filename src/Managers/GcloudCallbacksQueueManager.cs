@@ -1,10 +1,11 @@
 /*
  * Lets other threads hand actions to AddCallbackToQueue, which stores them in a queue wrapped by
- * CustomQueue.Synchronized; Update on the main loop then runs every queued action each frame.
+ * Queue.Synchronized; Update on the main loop then runs every queued action each frame.
  */
 using UnityEngine;
 using Managers;
 using System;
+using System.Collections;
 
 namespace Managers
 {
@@ -14,7 +15,7 @@ namespace Managers
     public class GcloudCallbacksQueueManager : Singleton<GcloudCallbacksQueueManager>
     {
 
-        CustomQueue actionQueue = CustomQueue.Synchronized(new CustomQueue());
+        Queue actionQueue = Queue.Synchronized(new Queue());
 
         /// <summary>
         /// 在里面执行action队列里传过来的参数
