@@ -436,7 +436,7 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                     break;
             }
 
-            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)((double)nowSize / (double)totalSize);
+            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)((double)nowSize / totalSize);
             UpdateGlobalVariables.text = $"Đang kiểm tra {resourceDisplayName} {stageStr} ({UpdateGlobalVariables.amount * 100:F0}%)";
         });
     }
@@ -502,7 +502,7 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                     break;
             }
 
-            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)nowSize / (float)totalSize;
+            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)nowSize / totalSize;
             UpdateGlobalVariables.text = $"Đang quét {resourceDisplayName} {stageStr} ({Mathf.Round(UpdateGlobalVariables.amount * 100)}%)";
         });
     }
@@ -565,7 +565,7 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
         }
         Singleton<GcloudCallbacksQueueManager>.Instance.AddCallbackToQueue(() =>
         {
-            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)nowSize / (float)totalSize;
+            UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)nowSize / totalSize;
 
             double bytesPerSecond = pufferMgr.GetCurrentSpeed() / 1024d / 1024d;
             string speedStr = bytesPerSecond > 1 ? $"Tốc độ {(bytesPerSecond):F2} MB/s" : $"Tốc độ {(bytesPerSecond * 1024):F2} KB/s";

@@ -133,7 +133,7 @@ public class ResolutionInfoIOHelper
 
     static bool IsScreenTooWide()
     {
-        return (float)Screen.width / (float)Screen.height > 3.0f;
+        return (float)Screen.width / Screen.height > 3.0f;
     }
 
     static bool ReadFromFile(string path, out int w, out int h)

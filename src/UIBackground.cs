@@ -35,7 +35,7 @@ public class UIBackground : MonoBehaviour
         bool isUnscale = false;
 
         float ratio;
-        float screenRatio = (float)Screen.width / (float)Screen.height;
+        float screenRatio = (float)Screen.width / Screen.height;
 
         float stand = 16.0f / 9.0f;
         if (null != img && null != img.sprite)

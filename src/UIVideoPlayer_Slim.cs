@@ -391,8 +391,8 @@ public class UIVideoPlayer_Slim : MonoBehaviour
         }
 
         //播放进度
-        float curSecond = vPlayer.frame / (float)vPlayer.frameRate;//videoplayer.time,frame不准，会跳过,第一帧0.008(0.0083)
-        float endSecond = vPlayer.frameCount / (float)vPlayer.frameRate;
+        float curSecond = vPlayer.frame / vPlayer.frameRate;//videoplayer.time,frame不准，会跳过,第一帧0.008(0.0083)
+        float endSecond = vPlayer.frameCount / vPlayer.frameRate;
         float leftSecond = endSecond - curSecond;
     }
 

@@ -30,7 +30,7 @@ public class UpdateZip
 
                 bool same_md5 = true;
                 string md5_path = targetPath + "/" + dir_name + "/" + dir_name + ".md5";
-                string current_md5 = GetMD5HashFromFile(sourcesPath + "/" + info.Name.ToString());
+                string current_md5 = GetMD5HashFromFile(sourcesPath + "/" + info.Name);
                 if (!File.Exists(md5_path))
                 {
                     same_md5 = false;
