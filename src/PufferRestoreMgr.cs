@@ -653,11 +653,9 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                 filePathSet.Add(relativeDirPathTemp);
             }
 
-            FileStream fs = File.Create(outFileName);
-            fs.Close();
+            File.Create(outFileName).Close();
 
-            string str = sb.ToString();
-            File.WriteAllText(outFileName, str);
+            File.WriteAllText(outFileName, sb.ToString());
         }
 
     }

@@ -15,7 +15,6 @@ public class SelfUpdateConfig
     }
     public static string SaveToJson(System.Object obj)
     {
-        string json = JsonUtility.ToJson(obj);
-        return json;
+        return JsonUtility.ToJson(obj);
     }
 }

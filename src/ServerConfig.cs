@@ -18,7 +18,6 @@ public class ServerConfig
     }
     public static string SaveToJson(System.Object obj)
     {
-        string json = JsonUtility.ToJson(obj);
-        return json;
+        return JsonUtility.ToJson(obj);
     }
 }

@@ -400,8 +400,7 @@ public class UIVideoPlayer_Slim : MonoBehaviour
     {
         int min = time / 60;
         int sec = time % 60;
-        string timeStr = string.Format("{0:00}:{1:00}", min, sec);
-        return timeStr;
+        return string.Format("{0:00}:{1:00}", min, sec);
     }
 
     void OnDestroy()

@@ -255,8 +255,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 	}
 	public static string ApkBuildVersion {
 		get {
-			string ApkVersion = UpdateManager.ApkVersion;
-			string[] parts = ApkVersion.Split(new char[] {'.'});
+			string[] parts = ApkVersion.Split('.');
 			return string.Format ("{0}.{1}.{2}({3})", parts[0], parts[1], parts[2], parts[3]);
 		}
 	}
@@ -557,8 +556,7 @@ public class UpdateManager : Singleton<UpdateManager> {
             string hotfixPath = Application.streamingAssetsPath + @"/../../Puffer5/bin/pc/qsgame_Data/StreamingAssets/hotfix";
             if (Directory.Exists(hotfixPath))
             {
-                DirectoryInfo hotfixFile = new DirectoryInfo(hotfixPath);
-                UpdateZip.DeleteFileByDirectory(hotfixFile);
+                UpdateZip.DeleteFileByDirectory(new DirectoryInfo(hotfixPath));
             }
 
             if (File.Exists(srcFile))
@@ -721,7 +719,7 @@ public class UpdateManager : Singleton<UpdateManager> {
         LogUtils.LogNormalEvent(string.Format("Launch command: {0}", gExePath));
         try
         {
-            System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
             {
                 FileName = gExePath,
                 CreateNoWindow = false,
@@ -762,7 +760,7 @@ public class UpdateManager : Singleton<UpdateManager> {
         }
 
         LogUtils.LogNormalEvent(string.Format("Launching [{0}] with working dir [{1}]", gPath, workingDir));
-        System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
         {
             FileName = gPath,
             WorkingDirectory = workingDir,

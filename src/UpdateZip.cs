@@ -69,8 +69,7 @@ public class UpdateZip
                         }
                         else
                         {
-                            var createFile = File.Create(md5_path);
-                            createFile.Close();
+                            File.Create(md5_path).Close();
                         }
 
                         using (StreamWriter outputFile = new StreamWriter(md5_path))
@@ -117,8 +116,7 @@ public class UpdateZip
         UnityEngine.Debug.LogFormat("end create dir {0}", targetPath);
 
         ZipEntry ent = null;
-        ZipInputStream zipInStream = null;
-        zipInStream = new ZipInputStream(File.OpenRead(sourcesZipFilePath));
+        ZipInputStream zipInStream = new ZipInputStream(File.OpenRead(sourcesZipFilePath));
         try
         {
             while ((ent = zipInStream.GetNextEntry()) != null)
@@ -145,8 +143,7 @@ public class UpdateZip
         if (!string.IsNullOrEmpty(zip.Name))
         {
             //在DirPath目录,创建zip压缩包中的文件所在文件夹
-            string fileStrPath = dirPath;
-            fileStrPath = fileStrPath + "/" + zip.Name;
+            string fileStrPath = dirPath + "/" + zip.Name;
 
             if (!IsInsideDirectory(dirPath, fileStrPath))
             {
@@ -176,9 +173,8 @@ public class UpdateZip
                 // 执行到此处时都应该保证fileStrPath是文件而非文件夹，若是空文件夹会在sharpziplib中会抛出异常
                 // 因此必須要檢查zip打包時本身是否把空文件夾誤填入至Zip檔內。
                 UnityEngine.Debug.LogFormat("begin Create {0}", fileStrPath);
-                FileStream fileStream = null;
                 Directory.CreateDirectory(Path.GetDirectoryName(fileStrPath));
-                fileStream = File.Create(fileStrPath);
+                FileStream fileStream = File.Create(fileStrPath);
                 UnityEngine.Debug.LogFormat("end Create {0}", fileStrPath);
 
                 // 以循环的方式,读取创建,写入在生成目标文件中
