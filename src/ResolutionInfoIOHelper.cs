@@ -21,24 +21,24 @@ public class ResolutionInfoIOHelper
         }
 
     }
-    static string IniPath1 = string.Empty;
-    static string IniPath2 = string.Empty;
+    static string GameIniPath = string.Empty;
+    static string LocalIniPath = string.Empty;
     /// <summary>
     /// 写入分辨率信息到文件
     /// </summary>
     public static void WriteResolutionInfoToFile()
     {
-        string tmpIniPath = "setting.ini";
+        string iniPath = "setting.ini";
 
         //当前分辨率宽高比大于3则不写入，保留原文件
-        if (File.Exists(tmpIniPath) && !IsScreenTooWide())
+        if (File.Exists(iniPath) && !IsScreenTooWide())
         {
-            File.Delete(tmpIniPath);
+            File.Delete(iniPath);
         }
 
         try
         {
-            ResolutionInfoIOHelper.WriteToFile(tmpIniPath);
+            ResolutionInfoIOHelper.WriteToFile(iniPath);
         }
         catch (Exception)
         {
@@ -49,15 +49,15 @@ public class ResolutionInfoIOHelper
     }
 
     /// <summary>
-    /// 读取分辨率信息到文件
+    /// 从文件读取分辨率信息
     /// </summary>
-    public static void ReadResolutionInfoToFile(out int w, out int h)
+    public static void ReadResolutionInfoFromFile(out int w, out int h)
     {
         w = Screen.width;
         h = Screen.height;
-        if (!ReadFromFile(IniPath2, out w, out h))
+        if (!ReadFromFile(LocalIniPath, out w, out h))
         {
-            ReadFromFile(IniPath1, out w, out h);
+            ReadFromFile(GameIniPath, out w, out h);
         }
 
     }
@@ -65,35 +65,35 @@ public class ResolutionInfoIOHelper
     /// 判断配置文件是否存在
     /// </summary>
     /// <returns></returns>
-    public static bool ExitResolutionInfo()
+    public static bool HasResolutionInfo()
     {
         DirectoryInfo di = new DirectoryInfo(gameExepath);
-        DirectoryInfo[] files = di.GetDirectories();
-        bool isTrue = false;
-        foreach (DirectoryInfo info in files)
+        DirectoryInfo[] subDirs = di.GetDirectories();
+        bool hasGameFolder = false;
+        foreach (DirectoryInfo info in subDirs)
         {
-            string tmp = info.Name.Split('\\').Last();
-            if (tmp == "Puffer5")
+            string folderName = info.Name.Split('\\').Last();
+            if (folderName == "Puffer5")
             {
-                isTrue = true;
+                hasGameFolder = true;
                 break;
             }
         }
-        string tmpIniPath = "setting.ini";
+        string iniPath = "setting.ini";
 
-        IniPath1 = gameExepath;
-        if (isTrue)
+        GameIniPath = gameExepath;
+        if (hasGameFolder)
         {
-            IniPath1 += "\\Puffer5\\bin\\pc\\setting.ini";
+            GameIniPath += "\\Puffer5\\bin\\pc\\setting.ini";
         }
 
-        IniPath2 = tmpIniPath;
+        LocalIniPath = iniPath;
 
-        if (File.Exists(IniPath1))
+        if (File.Exists(GameIniPath))
         {
             return true;
         }
-        else if (File.Exists(tmpIniPath))
+        else if (File.Exists(iniPath))
         {
             return true;
         }

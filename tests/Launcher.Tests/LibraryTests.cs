@@ -30,13 +30,13 @@ public class LibraryTests
         using (WorkingFolder folder = new WorkingFolder())
         {
             ResolutionInfoIOHelper.Path = folder.Dir;
-            Assert.False(ResolutionInfoIOHelper.ExitResolutionInfo());
+            Assert.False(ResolutionInfoIOHelper.HasResolutionInfo());
             Screen.SetResolution(1280, 720, true);
             ResolutionInfoIOHelper.WriteResolutionInfoToFile();
-            Assert.True(ResolutionInfoIOHelper.ExitResolutionInfo());
+            Assert.True(ResolutionInfoIOHelper.HasResolutionInfo());
             Screen.SetResolution(4000, 1000, false);
             int width, height;
-            ResolutionInfoIOHelper.ReadResolutionInfoToFile(out width, out height);
+            ResolutionInfoIOHelper.ReadResolutionInfoFromFile(out width, out height);
             Assert.Equal(new[] { 1280, 720 }, new[] { width, height });
             Assert.Equal("requestedFullscreen=1", File.ReadAllLines("setting.ini")[1]);
 
@@ -45,8 +45,8 @@ public class LibraryTests
 
             File.Delete("setting.ini");
             folder.Write("Puffer5/bin/pc/setting.ini", "[Display]\nrequestedFullscreen=0\nrequestedWidth=1600\nrequestedHeight=900\n");
-            Assert.True(ResolutionInfoIOHelper.ExitResolutionInfo());
-            ResolutionInfoIOHelper.ReadResolutionInfoToFile(out width, out height);
+            Assert.True(ResolutionInfoIOHelper.HasResolutionInfo());
+            ResolutionInfoIOHelper.ReadResolutionInfoFromFile(out width, out height);
             Assert.Equal(new[] { 1600, 900 }, new[] { width, height });
             Screen.SetResolution(1920, 1080, false);
         }
