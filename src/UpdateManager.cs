@@ -21,7 +21,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 	bool xversionQSGameQualified = false;
     bool launchXVersionQSGame = false;
 
-    uint PreDownloadTintOverridePufferIdForTencentPcHelper = 5;
+    uint PreDownloadHintOverridePufferIdForTencentPcHelper = 5;
 
     public const long kGameID = 0;
     public const string kGameKey = "YOUR_GAME_KEY";
@@ -536,9 +536,9 @@ public class UpdateManager : Singleton<UpdateManager> {
             yield return StartCoroutine(StartPufferRestore(ServerConfig.PufferURL, ServerConfig.PufferIds[i], pufferFolder, pufferName, needRestore));
             if (UpdateGlobalVariables.errorCode != 0)
 			{
-                if (resourceIndex == PreDownloadTintOverridePufferIdForTencentPcHelper)
+                if (resourceIndex == PreDownloadHintOverridePufferIdForTencentPcHelper)
                 {
-                    PreDownloadTintOverrideForTencentPcHelper();
+                    PreDownloadHintOverrideForTencentPcHelper();
                 }
 				yield return StartCoroutine (ShowErrorDialog ());
 				_updating = false;
@@ -569,7 +569,7 @@ public class UpdateManager : Singleton<UpdateManager> {
         string callstack = string.Empty;
         string zipFileName = Application.streamingAssetsPath + @"/../../Puffer5/bin/pc/qsgame_Data/StreamingAssets/AssetBundles/artdata/Audio/GeneratedSoundBanks/WindowsZip";
         string destPath = Application.streamingAssetsPath + @"/../../Puffer5/bin/pc/qsgame_Data/StreamingAssets/AssetBundles/artdata/Audio/GeneratedSoundBanks/Windows";
-        System.Threading.Thread threadB = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+        System.Threading.Thread unzipThread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
             {
                 try
                 {
@@ -581,9 +581,9 @@ public class UpdateManager : Singleton<UpdateManager> {
                     callstack = e.StackTrace;
                 }
             }));
-        threadB.Start();
+        unzipThread.Start();
 
-        while (threadB.IsAlive)
+        while (unzipThread.IsAlive)
         {
             yield return null;
         }
@@ -689,8 +689,8 @@ public class UpdateManager : Singleton<UpdateManager> {
                 skipGameResourceUpdate = true;
                 bool selfUpdateSelected = false;
                 bool confirmDoSelfUpdate = false;
-                string selfUpateHintText = string.Format("Cần cài đặt chương trình cập nhật của phiên bản mới nhất, tiếp tục không? \n\nPhiên bản hiện tại {0}\nPhiên bản mới nhất {1}", localVersion, latestVersion);
-                ShowSelfUpdate("Nhắc nhở cập nhật", selfUpateHintText,
+                string selfUpdateHintText = string.Format("Cần cài đặt chương trình cập nhật của phiên bản mới nhất, tiếp tục không? \n\nPhiên bản hiện tại {0}\nPhiên bản mới nhất {1}", localVersion, latestVersion);
+                ShowSelfUpdate("Nhắc nhở cập nhật", selfUpdateHintText,
                                     () => {
                                         selfUpdateSelected = true;
                                         confirmDoSelfUpdate = true;
@@ -714,14 +714,14 @@ public class UpdateManager : Singleton<UpdateManager> {
 
     bool StartInstaller(string installerRelativePath)
     {
-        string gExePath = GetPufferDownloadPath() + Path.DirectorySeparatorChar + installerRelativePath;
+        string installerPath = GetPufferDownloadPath() + Path.DirectorySeparatorChar + installerRelativePath;
 
-        LogUtils.LogNormalEvent(string.Format("Launch command: {0}", gExePath));
+        LogUtils.LogNormalEvent(string.Format("Launch command: {0}", installerPath));
         try
         {
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
             {
-                FileName = gExePath,
+                FileName = installerPath,
                 CreateNoWindow = false,
                 UseShellExecute = true
             });
@@ -743,7 +743,7 @@ public class UpdateManager : Singleton<UpdateManager> {
     void StartGame()
     {
         string workingDir = GetPufferDownloadPath() + Path.DirectorySeparatorChar + gameRelativeWorkingDir;
-        string gPath = workingDir + Path.DirectorySeparatorChar + gameExecutableName;
+        string gamePath = workingDir + Path.DirectorySeparatorChar + gameExecutableName;
         if (xversionQSGameQualified && launchXVersionQSGame && clientConfig != null && !string.IsNullOrEmpty(clientConfig.XVersionExecutableDir))
         {
             string xversionWorkingDir = GetPufferDownloadPath() + Path.DirectorySeparatorChar + clientConfig.XVersionWorkingDir;
@@ -751,7 +751,7 @@ public class UpdateManager : Singleton<UpdateManager> {
             if (Directory.Exists(xversionWorkingDir) && File.Exists(xversionExecutableDir))
             {
                 workingDir = xversionWorkingDir;
-                gPath = xversionExecutableDir;
+                gamePath = xversionExecutableDir;
             }
             else
             {
@@ -759,10 +759,10 @@ public class UpdateManager : Singleton<UpdateManager> {
             }
         }
 
-        LogUtils.LogNormalEvent(string.Format("Launching [{0}] with working dir [{1}]", gPath, workingDir));
+        LogUtils.LogNormalEvent(string.Format("Launching [{0}] with working dir [{1}]", gamePath, workingDir));
         System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
         {
-            FileName = gPath,
+            FileName = gamePath,
             WorkingDirectory = workingDir,
             CreateNoWindow = false,
             UseShellExecute = true
@@ -774,7 +774,7 @@ public class UpdateManager : Singleton<UpdateManager> {
         UpdateZip.StartUnzip(zipFileName, destPath);
     }
 
-    private void PreDownloadTintOverrideForTencentPcHelper()
+    private void PreDownloadHintOverrideForTencentPcHelper()
     {
         string fileNoPreDownload = Application.streamingAssetsPath + Path.DirectorySeparatorChar + "NoPreDownload";
         if (File.Exists(fileNoPreDownload))
