@@ -567,8 +567,8 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
         {
             UpdateGlobalVariables.amount = totalSize == 0 ? 0 : (float)nowSize / totalSize;
 
-            double bytesPerSecond = pufferMgr.GetCurrentSpeed() / 1024d / 1024d;
-            string speedStr = bytesPerSecond > 1 ? $"Tốc độ {(bytesPerSecond):F2} MB/s" : $"Tốc độ {(bytesPerSecond * 1024):F2} KB/s";
+            double megabytesPerSecond = pufferMgr.GetCurrentSpeed() / 1024d / 1024d;
+            string speedStr = megabytesPerSecond > 1 ? $"Tốc độ {(megabytesPerSecond):F2} MB/s" : $"Tốc độ {(megabytesPerSecond * 1024):F2} KB/s";
             string taskTypeDesc = restoreBatches.ContainsKey(batchTaskId) ? "Sửa chữa" : "Tải xuống";
             UpdateGlobalVariables.text = $"Đang {taskTypeDesc} {resourceDisplayName} [{nowSize / 1024f / 1024f:F2} MB/{totalSize / 1024 / 1024} MB] ({Mathf.Round(UpdateGlobalVariables.amount * 100)}%) {speedStr}";
         });
@@ -613,21 +613,21 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
     public string GetNeedTimeStr(int totalTime)
     {
         TimeSpan t = new TimeSpan(0, 0, totalTime);
-        string strGas = string.Empty;
+        string timeStr = string.Empty;
         if (t.Hours > 0)
         {
-            strGas = string.Format("{0}:{1}:{2}", t.Hours, t.Minutes, t.Seconds);
+            timeStr = string.Format("{0}:{1}:{2}", t.Hours, t.Minutes, t.Seconds);
         }
         else if (t.Minutes > 0)
         {
-            strGas = string.Format("{0}:{1}", t.Minutes, t.Seconds);
+            timeStr = string.Format("{0}:{1}", t.Minutes, t.Seconds);
         }
         else
         {
-            strGas = t.Seconds.ToString();
+            timeStr = t.Seconds.ToString();
         }
 
-        return strGas;
+        return timeStr;
     }
 
     /// <summary>
@@ -643,14 +643,14 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
         if (Directory.Exists(streamDir))
         {
             StringBuilder sb = new StringBuilder();
-            string[] subDirs = Directory.GetFiles(streamDir, "*.*", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(streamDir, "*.*", SearchOption.AllDirectories);
             HashSet<string> filePathSet = new HashSet<string>();
 
-            for (int i = 0; i < subDirs.Length; ++i)
+            for (int i = 0; i < files.Length; ++i)
             {
-                string relativeDirPathTemp = subDirs[i].Replace('\\', '/').Replace(streamDir, string.Empty);
-                sb.Append(relativeDirPathTemp + ";");
-                filePathSet.Add(relativeDirPathTemp);
+                string relativePath = files[i].Replace('\\', '/').Replace(streamDir, string.Empty);
+                sb.Append(relativePath + ";");
+                filePathSet.Add(relativePath);
             }
 
             File.Create(outFileName).Close();
