@@ -377,17 +377,17 @@ public class UIVideoPlayer_Slim : MonoBehaviour
         if (progressBar!=null)
         {        
             ulong framecount= vPlayer.frameCount;
-            float pr = 0;
+            float progress = 0;
             if (framecount==0)
             {
-                pr = 0;
+                progress = 0;
             }
             else
             {
-                pr = (float)vPlayer.frame / framecount;
+                progress = (float)vPlayer.frame / framecount;
             }
-            pr = Mathf.Clamp01(pr);
-            progressBar.value = pr;
+            progress = Mathf.Clamp01(progress);
+            progressBar.value = progress;
         }
 
         //播放进度

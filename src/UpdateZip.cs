@@ -135,19 +135,19 @@ public class UpdateZip
     /// <summary>
     /// 将压缩包中的单个文件读出并生成到本地文件夹中去
     /// </summary>
-    /// <param name="zip">压缩包中的一个文件</param>
+    /// <param name="entry">压缩包中的一个文件</param>
     /// <param name="zipInStream">压缩包输入流</param>
     /// <param name="dirPath">要生成的绝对路径</param>
-    private static void SaveSingleFile(ZipEntry zip, ZipInputStream zipInStream, string dirPath)
+    private static void SaveSingleFile(ZipEntry entry, ZipInputStream zipInStream, string dirPath)
     {
-        if (!string.IsNullOrEmpty(zip.Name))
+        if (!string.IsNullOrEmpty(entry.Name))
         {
             //在DirPath目录,创建zip压缩包中的文件所在文件夹
-            string fileStrPath = dirPath + "/" + zip.Name;
+            string fileStrPath = dirPath + "/" + entry.Name;
 
             if (!IsInsideDirectory(dirPath, fileStrPath))
             {
-                UnityEngine.Debug.LogErrorFormat("skip zip entry outside target dir {0}", zip.Name);
+                UnityEngine.Debug.LogErrorFormat("skip zip entry outside target dir {0}", entry.Name);
                 return;
             }
 
@@ -225,17 +225,17 @@ public class UpdateZip
     //计算一个文件的MD5值
     public static string GetMD5HashFromFile(string fileName)
     {
-        byte[] retVal;
+        byte[] hashBytes;
         using (FileStream file = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read))
         using (MD5 md5 = new MD5CryptoServiceProvider())
         {
-            retVal = md5.ComputeHash(file);
+            hashBytes = md5.ComputeHash(file);
         }
 
         StringBuilder sb = new StringBuilder();
-        for (int i = 0; i < retVal.Length; i++)
+        for (int i = 0; i < hashBytes.Length; i++)
         {
-            sb.Append(retVal[i].ToString("x2"));
+            sb.Append(hashBytes[i].ToString("x2"));
         }
         return sb.ToString();
     }

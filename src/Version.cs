@@ -76,10 +76,10 @@ public class Version : IComparable<Version>
     {
         try
         {
-            var temp = Path.GetDirectoryName(filePath);
-            if (!string.IsNullOrEmpty(temp))
+            var directory = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(directory))
             {
-                Directory.CreateDirectory(temp);
+                Directory.CreateDirectory(directory);
             }
             using (var fs = File.OpenWrite(filePath))
             {

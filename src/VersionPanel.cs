@@ -209,30 +209,30 @@ public class VersionPanel : MonoBehaviour
     {
         PreviewVideoPanel.gameObject.SetActive(true);
 
-        var str = string.Empty;
+        var url = string.Empty;
         if (idx == 1)
         {
-            str = "https://video.example/startvideo/Chapter1.mp4";
+            url = "https://video.example/startvideo/Chapter1.mp4";
         }
         else if (idx == 2)
         {
-            str = "https://video.example/startvideo/Chapter2.mp4";
+            url = "https://video.example/startvideo/Chapter2.mp4";
         }
         else if (idx == 3)
         {
-            str = "https://video.example/startvideo/Chapter3.mp4";
+            url = "https://video.example/startvideo/Chapter3.mp4";
         }
         else if (idx == 4)
         {
-            str = "https://video.example/startvideo/Chapter4.mp4";
+            url = "https://video.example/startvideo/Chapter4.mp4";
         }
         else
         {
-            str = "https://video.example/startvideo/Chapter1.mp4";
+            url = "https://video.example/startvideo/Chapter1.mp4";
         }
 
-        UnityEngine.Debug.LogErrorFormat("[VerInfoPanel] StartPlay, url : {0}", str);
-        videoPlayerPrv.StartPlay(str, null, () =>
+        UnityEngine.Debug.LogErrorFormat("[VerInfoPanel] StartPlay, url : {0}", url);
+        videoPlayerPrv.StartPlay(url, null, () =>
         {
             onSkipBtnClicked();
         });

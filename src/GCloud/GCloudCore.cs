@@ -84,10 +84,10 @@ namespace GCloud
             // The game id is set before init so the core starts with it; plugin startup follows
             // init, and its bool result is not kept.
             gcloudcore_set_gameid("YOUR_GAME_ID");
-			int ret1 = gcloudcore_init (null, 0);
+			int ret = gcloudcore_init (null, 0);
 			gcloudcore_plugin_startup();
 			hasInit = true;
-			return ret1;
+			return ret;
 		}
 
 		public void SetLogLevel(int level){
