@@ -423,7 +423,7 @@ public class UpdateManager : Singleton<UpdateManager> {
 	IEnumerator MainProgress()
 	{
 		//是否需要恢复
-        bool needRestore = restoreConfig == null || !restoreConfig.needRestore ? false : restoreConfig.needRestore;
+        bool needRestore = restoreConfig != null && restoreConfig.needRestore;
 
         if(!Singleton<TestSystemManager>.Instance.IsWuxiaVersionFreezed)
         {

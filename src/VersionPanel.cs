@@ -73,7 +73,7 @@ public class VersionPanel : MonoBehaviour
         PreviewVideoPanel = transform.Find("PreviewVideoPanel").gameObject;
         videoPlayerPrv = transform.Find("PreviewVideoPanel/videoPlayerPrv").GetComponent<UIVideoPlayer_Slim>();
         skipBtnPrv = transform.Find("PreviewVideoPanel/skipBtnPrv").GetComponent<Button>();
-        PreviewVideoPanel.gameObject.SetActive(false);
+        PreviewVideoPanel.SetActive(false);
 
         playVideoBtn1 = transform.Find("PreVideo/playVideoBtn1").GetComponent<Button>();
         playVideoBtn1.onClick.AddListener(() =>
@@ -207,7 +207,7 @@ public class VersionPanel : MonoBehaviour
 
     void StartPlayVideo(int idx)
     {
-        PreviewVideoPanel.gameObject.SetActive(true);
+        PreviewVideoPanel.SetActive(true);
 
         var url = string.Empty;
         if (idx == 1)
@@ -240,6 +240,6 @@ public class VersionPanel : MonoBehaviour
 
     void onSkipBtnClicked()
     {
-        PreviewVideoPanel.gameObject.SetActive(false);
+        PreviewVideoPanel.SetActive(false);
     }
 }
