@@ -653,8 +653,6 @@ public class PufferRestoreMgr : MonoBehaviour, IPufferCallBack
                 filePathSet.Add(relativePath);
             }
 
-            File.Create(outFileName).Close();
-
             File.WriteAllText(outFileName, sb.ToString());
         }
 

@@ -67,10 +67,6 @@ public class UpdateZip
                                 File.SetAttributes(md5_path, FileAttributes.Normal);
                             }
                         }
-                        else
-                        {
-                            File.Create(md5_path).Close();
-                        }
 
                         using (StreamWriter outputFile = new StreamWriter(md5_path))
                         {
